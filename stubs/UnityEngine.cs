@@ -227,8 +227,8 @@ namespace UnityEngine
             foreach (var b in behaviours.Where(b => b.enabled)) Send(b, "FixedUpdate");
             foreach (var body in objects.SelectMany(o => o.components.OfType<Rigidbody2D>()).Where(b => b.simulated).ToList())
             {
-                Move(body);
                 var box = body.GetComponent<Collider2D>();
+                Move(body, box);
                 foreach (var trigger in Colliders().Where(c => c.isTrigger && c != box).ToList())
                 {
                     bool overlaps = trigger.Overlaps(box.transform.position, box.size);
@@ -246,9 +246,8 @@ namespace UnityEngine
         }
 
         // Gravity, then the position from the velocity; a body falling onto the top of a solid box stops there.
-        private static void Move(Rigidbody2D body)
+        private static void Move(Rigidbody2D body, Collider2D box)
         {
-            var box = body.GetComponent<Collider2D>();
             Vector2 position = body.transform.position, velocity = body.linearVelocity;
             float bottom = position.y - box.size.y / 2, dt = Time.fixedDeltaTime;
             velocity.y -= 9.81f * dt;
