@@ -225,6 +225,8 @@ public class Player : MonoBehaviour
         // At zero health the bar is set directly instead of animated, and the respawn starts.
         if (currentHealth <= 0)
         {
+            if (healthBarAnimationCoroutine != null)
+                StopCoroutine(healthBarAnimationCoroutine);
             healthBar.value = currentHealth; // Assure que la barre atteint exactement 0
             StartCoroutine(RespawnCoroutine());
         }
@@ -278,6 +280,7 @@ public class Player : MonoBehaviour
 
         // Déclencher l'animation de respawn
         animator.SetTrigger("Respawn");
+        yield return null; // L'Animator prend le trigger à sa mise à jour
 
         // Attendre la fin de l'animation
         yield return new WaitForSeconds(animator.GetCurrentAnimatorStateInfo(0).length);
